@@ -46,7 +46,8 @@ public class Tests
     public void GameBytesComeBackThroughTheProxyOnceTheFilesPass()
     {
         string dir = NewFolder();
-        File.WriteAllText(Path.Combine(dir, "a.dat"), "a");
+        foreach (string file in new[] { "a.dat", "b.dat" })
+            File.WriteAllText(Path.Combine(dir, file), file);
         Process server = Start("Server.exe", dir, "\"" + dir + "\""), launcher = null;
         try
         {
@@ -58,27 +59,30 @@ public class Tests
             var buffer = new byte[100];
             game.Client.ReceiveTimeout = 5000;
             Assert.Equal("game bytes", Encoding.ASCII.GetString(buffer, 0, game.Client.Receive(buffer)));
+            // With the proxy server down, a game's connection is closed and the launcher lives on.
+            server.Kill();
+            server.WaitForExit();
+            game = new TcpClient("127.0.0.1", 11102);
+            game.Client.ReceiveTimeout = 5000;
+            Assert.Equal(0, game.Client.Receive(buffer));
+            Assert.False(launcher.WaitForExit(500));
         }
         finally
         {
             launcher?.Kill();
-            server.Kill();
+            if (!server.HasExited)
+                server.Kill();
         }
     }
 
     [Fact]
-    public void FileHashRepliesInTheListsOrderWithAnEmptyLineForAMissingFile()
+    public void FileHashHasAnEmptyLineForAMissingFile()
     {
-        string dir = NewFolder(), a = Path.Combine(dir, "a"), b = Path.Combine(dir, "b");
-        File.WriteAllText(a, "a");
-        File.WriteAllText(b, "b");
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        var server = new TcpClient("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
-        string list = b + "\n" + Path.Combine(dir, "missing") + "\n" + a;
-        Handle.Packet(BitConverter.GetBytes((ushort)Headers.FileList).Concat(Encoding.UTF8.GetBytes(list)).ToArray(), listener.AcceptSocket());
-        var buffer = new byte[1024];
-        int n = server.Client.Receive(buffer);
-        Assert.Equal("92-EB-5F-FE-E6-AE-2F-EC-3A-D7-1C-77-75-31-57-8F\n\n0C-C1-75-B9-C0-F1-B6-A8-31-C3-99-E2-69-77-26-61", Encoding.UTF8.GetString(buffer, 2, n - 2));
+        var socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+        socket.Bind(new IPEndPoint(IPAddress.Loopback, 0));
+        socket.Connect(socket.LocalEndPoint);
+        Handle.Packet(BitConverter.GetBytes((ushort)Headers.FileList).Concat(Encoding.UTF8.GetBytes("missing\nmissing")).ToArray(), socket);
+        var buffer = new byte[100];
+        Assert.Equal(new byte[] { 0, 0, 10 }, buffer.Take(socket.Receive(buffer)));
     }
 }

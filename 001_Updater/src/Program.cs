@@ -15,9 +15,10 @@ namespace Updater
             Console.Title = ("Updating Launcher..");
             // Pause before touching Launcher.exe, which may still be running and locked.
             Thread.Sleep(1000);
-            if (File.Exists("Launcher.exe") && File.Exists("Launcher_Update.exe"))
+            while (File.Exists("Launcher.exe") && File.Exists("Launcher_Update.exe"))
             {
-                File.Delete("Launcher.exe");
+                try { File.Delete("Launcher.exe"); }
+                catch { Thread.Sleep(1000); }
             }
 
             // Runs whether or not the delete above happened, so a leftover update file is still

@@ -11,9 +11,7 @@ namespace FS_CLIENT.Networking
 {
     static class Handle
     {
-        /// <summary>
-        /// A packet is its Headers value, two bytes, then UTF-8 text.
-        /// </summary>
+        // A packet is its Headers value, two bytes, then UTF-8 text.
         public static void Packet(byte[] packet, Socket client)
         {
             var header = (Headers)BitConverter.ToUInt16(packet, 0);

@@ -6,9 +6,6 @@ namespace FS_CLIENT
 {
     static class Program
     {
-        /// <summary>
-        /// Starts the file check; the message loop runs until Application.Exit().
-        /// </summary>
         [STAThread]
         static void Main()
         {

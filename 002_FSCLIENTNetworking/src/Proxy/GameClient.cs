@@ -4,9 +4,7 @@ using System.Net.Sockets;
 
 namespace FS_CLIENT.Networking.Proxy
 {
-    /// <summary>
-    /// The game's side of the proxy: each game connection on 127.0.0.1:11102 gets its ProxyClient.
-    /// </summary>
+    // The game's side of the proxy: each game connection on 127.0.0.1:11102 gets its ProxyClient.
     class GameClient
     {
         static Socket listener;
@@ -40,7 +38,6 @@ namespace FS_CLIENT.Networking.Proxy
             try
             {
                 int fin = gSocket.EndReceive(ar);
-                // Zero bytes means the game closed the connection.
                 if (fin == 0)
                     return;
 
@@ -50,7 +47,7 @@ namespace FS_CLIENT.Networking.Proxy
                 _buffer = new byte[1024];
                 gSocket.BeginReceive(_buffer, 0, _buffer.Length, SocketFlags.None, new AsyncCallback(ReceiveCallback), null);
             }
-            catch (SocketException ex)
+            catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
             }

@@ -8,21 +8,29 @@ namespace FS_CLIENT.Networking.Proxy
     {
         Socket pSocket, gClient;
         byte[] _buffer;
+        IAsyncResult connecting;
 
         public ProxyClient(Socket gameSocket)
         {
             gClient = gameSocket;
             pSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             // Port 11101 is the proxy server, apart from the file-check port 11100.
-            pSocket.BeginConnect(new IPEndPoint(IPAddress.Parse(Config.IP), 11101), new AsyncCallback(OnConnect), null);
+            connecting = pSocket.BeginConnect(new IPEndPoint(IPAddress.Parse(Config.IP), 11101), new AsyncCallback(OnConnect), null);
         }
 
         void OnConnect(IAsyncResult ar)
         {
-            pSocket.EndConnect(ar);
+            try
+            {
+                pSocket.EndConnect(ar);
 
-            _buffer = new byte[1024];
-            pSocket.BeginReceive(_buffer, 0, _buffer.Length, SocketFlags.None, new AsyncCallback(ReceiveCallback), null);
+                _buffer = new byte[1024];
+                pSocket.BeginReceive(_buffer, 0, _buffer.Length, SocketFlags.None, new AsyncCallback(ReceiveCallback), null);
+            }
+            catch
+            {
+                gClient.Close();
+            }
         }
 
         void ReceiveCallback(IAsyncResult ar)
@@ -32,7 +40,11 @@ namespace FS_CLIENT.Networking.Proxy
                 int fin = pSocket.EndReceive(ar);
                 // Zero bytes means the proxy closed, so relaying to the game stops.
                 if (fin == 0)
+                {
+                    pSocket.Close();
+                    gClient.Close();
                     return;
+                }
 
                 // Only the received bytes are forwarded to the game socket.
                 Array.Resize(ref _buffer, fin);
@@ -46,12 +58,14 @@ namespace FS_CLIENT.Networking.Proxy
             }
             catch
             {
-
+                pSocket.Close();
+                gClient.Close();
             }
         }
 
         public void Send(byte[] buffer)
         {
+            connecting.AsyncWaitHandle.WaitOne();
             pSocket.Send(buffer);
         }
     }
