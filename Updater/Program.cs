@@ -12,7 +12,7 @@ namespace Updater
         /// </summary>
         static void Main(string[] args)
         {
-            Console.Title = ("Updating Launcher..");
+            Console.Title = "Updating Launcher..";
             // Pause before touching Launcher.exe, which may still be running and locked.
             Thread.Sleep(1000);
             while (File.Exists("Launcher.exe") && File.Exists("Launcher_Update.exe"))
